@@ -53,6 +53,8 @@ namespace D365O.Addin.Base
 
             if (isInterface)
                 aXClass.Declaration += "interface ";
+            else
+                aXClass.Declaration += "class ";
             
             aXClass.Declaration += name;
             
@@ -71,6 +73,8 @@ namespace D365O.Addin.Base
                     aXClass.Declaration += varDecl.DataType;
                     aXClass.Declaration += " ";
                     aXClass.Declaration += varDecl.VarName;
+                    if (!string.IsNullOrEmpty(varDecl.VarDefaultValue))
+                        aXClass.Declaration += " = " + varDecl.VarDefaultValue;
                     aXClass.Declaration += ";";
                     aXClass.Declaration += "\r\n";
                 }
