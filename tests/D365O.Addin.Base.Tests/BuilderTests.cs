@@ -69,7 +69,9 @@ namespace D365O.Addin.Base.Tests
             Assert.Equal(new AXMethodBuilder("run").build(), axClass.Methods["run"].Source);
 
             AXClassBuilder extension = new AXClassBuilder("FltRunnable") { isInterface = true, isExtension = true };
-            Assert.Equal("public interface FltRunnable_Extension\r\n{}", extension.build().Declaration);
+            AxClass extensionClass = extension.build();
+            Assert.Equal("public interface FltRunnable_Extension\r\n{}", extensionClass.Declaration);
+            Assert.Equal("FltRunnable_Extension", extensionClass.Name);
         }
 
         [Fact]

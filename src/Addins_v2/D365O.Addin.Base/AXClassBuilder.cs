@@ -32,7 +32,7 @@ namespace D365O.Addin.Base
         {
             AxClass aXClass = new AxClass()
             {
-                Name = name,
+                Name = isExtension ? name + "_Extension" : name,
             };
 
             if (attributes != null)
