@@ -45,15 +45,15 @@ namespace D365O.Addin.Base
         {
             initAddinParameters();
 
-            EnvDTE.DTE dTE = CoreUtility.ServiceProvider.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
+            EnvDTE.DTE dte = CoreUtility.ServiceProvider.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
                
-            if (dTE == null)
+            if (dte == null)
                 throw new NotSupportedException(
                     string.Format(
                         System.Globalization.CultureInfo.InvariantCulture,
                         "No service for DTE found. The DTE must be registered as a service for using this API."));
 
-            activeProjectNode = GetActiveProjectNode(dTE);
+            activeProjectNode = GetActiveProjectNode(dte);
 
             modelInfo = activeProjectNode.GetProjectsModelInfo(true);
 
