@@ -194,13 +194,11 @@ namespace D365O.Addin.Base
 
         public static string firstCharUp(string value)
         {
-            var ret = char.ToUpper(value[0]) + value.Substring(1);
-            return ret;
+            return char.ToUpper(value[0]) + value.Substring(1);
         }
         public static string firstCharLow(string value)
         {
-            var ret = char.ToLower(value[0]) + value.Substring(1);
-            return ret;
+            return char.ToLower(value[0]) + value.Substring(1);
         }
 
         public string createLabel(string _labelFileId, string _labelId, string _enusText, string _secLanguage, string _secText, string _description = "")
