@@ -56,10 +56,7 @@ namespace D365O.Addin.Base
             else
                 aXClass.Declaration += "class ";
             
-            aXClass.Declaration += name;
-            
-            if (isExtension)
-                aXClass.Declaration += "_Extension";
+            aXClass.Declaration += aXClass.Name;
                        
             aXClass.Declaration += "\r\n";
             aXClass.Declaration += "{";
